@@ -88,6 +88,8 @@ namespace FlickrSlideShow
                 stopSlideShow();
                 this.imageOverview.Children.Clear();
                 this.thumbnailContainer.Children.Clear();
+                this.selectionLabel.Visibility = Visibility.Visible;
+                this.slideshowButton.Visibility = Visibility.Collapsed;
 
                 // Every descendant of photos is taken, not just photo elements; ToList snapshots
                 // the nodes, but the select stays lazy and rebuilds new FlickrImage objects on
