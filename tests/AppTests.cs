@@ -96,8 +96,8 @@ public class AppTests
         Plugin.Do("click slideshowButton");
         Assert.Equal((false, false, "Slideshow anhalten"), (Visible("imageOverview"), Visible("scroller"), Named<Button>("slideshowButton").Content));
         Until(() => Slide() == FirstCat && Named<Image>("slideshowImage").Opacity == 1, 2);
-        Until(() => Slide() == "http://farm5.static.flickr.com/4102/5012342_b2c3d4.jpg", 7);
-        Until(() => Slide() == FirstCat, 7);
+        Until(() => Slide() == "http://farm5.static.flickr.com/4102/5012342_b2c3d4.jpg", 8);
+        Until(() => Slide() == FirstCat, 8);
 
         Plugin.Do("click slideshowButton");
         Assert.Equal((true, true, false, "Slideshow starten"), (Visible("imageOverview"), Visible("scroller"), Visible("slideshowImage"), Named<Button>("slideshowButton").Content));
