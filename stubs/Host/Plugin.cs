@@ -39,7 +39,11 @@ public static class Plugin
             if (words[0] == "type") ((TextBox)root.FindName(words[1])).Text = words.Length > 2 ? words[2] : string.Empty;
             if (words[0] == "click") ((Button)root.FindName(words[1])).OnClick();
             for (int kind = 0; kind < 3 && words[0] == "drag"; kind++) UIElement.RaiseMouse(kind, new Point { X = n[kind > 0 ? 2 : 0], Y = n[kind > 0 ? 3 : 1] });
-            if (words[0] == "show") Show(root, string.Empty, output);
+            if (words[0] == "show")
+            {
+                FrameworkElement.Layout();
+                Show(root, string.Empty, output);
+            }
         });
         return output.ToString();
     }
@@ -47,7 +51,6 @@ public static class Plugin
     // Prints an element and its children, indented two spaces a level
     private static void Show(FrameworkElement e, string indent, StringBuilder output)
     {
-        FrameworkElement.Layout();
         output.AppendFormat(CultureInfo.InvariantCulture, "{0}{1}{2} @{3:0.#},{4:0.#} {5:0.#}x{6:0.#}{7}", indent, e.GetType().Name,
             e.Name == null ? null : " #" + e.Name, e.X, e.Y, e.W, e.H, e.Visibility == Visibility.Collapsed ? " collapsed" : null);
         string text = (e as TextBlock)?.Text ?? (e as TextBox)?.Text;

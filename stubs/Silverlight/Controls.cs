@@ -89,7 +89,8 @@ public class Canvas : Panel
     {
         foreach (FrameworkElement kid in this.Kids)
         {
-            kid.Arrange(this.X + (double)kid.GetValue(LeftProperty), this.Y + (double)kid.GetValue(TopProperty), kid.Measure().W, kid.Measure().H);
+            (double W, double H) size = kid.Measure();
+            kid.Arrange(this.X + (double)kid.GetValue(LeftProperty), this.Y + (double)kid.GetValue(TopProperty), size.W, size.H);
         }
     }
 }

@@ -169,10 +169,11 @@ public class FrameworkElement : UIElement
     // The size with margins: a line of text, else the largest child's
     internal (double W, double H) Measure()
     {
+        if (this.Visibility == Visibility.Collapsed) return (0, 0);
         string text = (this as TextBlock)?.Text ?? (this as TextBox)?.Text ?? (this as ContentControl)?.Content as string;
         List<(double W, double H)> sizes = this.Kids.Select(k => k.Measure()).ToList();
         double width = text != null ? text.Length * 7 : sizes.Select(s => s.W).DefaultIfEmpty().Max(), height = text != null ? 20 : sizes.Select(s => s.H).DefaultIfEmpty().Max();
-        return this.Visibility == Visibility.Collapsed ? (0, 0) : ((double.IsNaN(this.Width) ? width : this.Width) + this.Margin.Left + this.Margin.Right,
+        return ((double.IsNaN(this.Width) ? width : this.Width) + this.Margin.Left + this.Margin.Right,
             (double.IsNaN(this.Height) ? height : this.Height) + this.Margin.Top + this.Margin.Bottom);
     }
 
