@@ -313,10 +313,10 @@ namespace FlickrSlideShow
             this.fadeOutAnimation.Begin();
         }
 
-        // Invoked when fadeOut animation is finished
+        // Invoked when fadeOut animation is finished; a stopped slideshow shows no next slide
         void fadeOutAnimation_Completed(object sender, EventArgs e)
         {
-            showNextSlide();
+            if (isSlideshow) showNextSlide();
         }
     }
 }
