@@ -178,9 +178,6 @@ namespace FlickrSlideShow
             // Hit test at the drop point; the strip counts as the target only if its ScrollViewer
             // is among the hits.
             var elementsUnderMouse = VisualTreeHelper.FindElementsInHostCoordinates(e.GetPosition(layoutRoot), layoutRoot);
-            List<UIElement> list = (List<UIElement>)elementsUnderMouse;
-
-            UIElement scrollViewerUnderMouse = scroller;
 
             fe.ReleaseMouseCapture();
             fe.Cursor = null;
@@ -189,7 +186,7 @@ namespace FlickrSlideShow
 
             dragLayer.Children.Remove(fe);
 
-            if (list.Contains(scrollViewerUnderMouse))
+            if (elementsUnderMouse.Contains(scroller))
             {
                 thumbnailContainer.Children.Add(fe);
             }
