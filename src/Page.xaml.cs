@@ -300,7 +300,7 @@ namespace FlickrSlideShow
         private void setImageSource(string url, Image imageControl)
         {
             Uri tmpSrc = new Uri(url, UriKind.RelativeOrAbsolute);
-            System.Windows.Media.Imaging.BitmapImage bmp = new System.Windows.Media.Imaging.BitmapImage(tmpSrc);
+            BitmapImage bmp = new BitmapImage(tmpSrc);
             imageControl.SetValue(Image.SourceProperty, bmp);
         }
 
